@@ -22,6 +22,10 @@ namespace OutlookHelper
                 {
                     Tools.CreateNewMeetingdeFaultCalendar(arg[0]);
                 }
+                else if(arg.Length > 1 && arg[1] == "2")
+                {
+                    Tools.CreateNewMail(arg[0]);
+                }
                 else
                 {
                     Tools.CreateNewMeeting(arg[0]);
