@@ -77,7 +77,9 @@ public class JobTests
     {
         string output = Run(Exe, Json(Meeting), "2");
         Assert.Contains("Outlook: item of type 0 displayed\nTo: bob@example.com\nCC: carol@example.com\nSubject: Plan\nImportance: 2\nBody: a\nb\n", output);
-        Assert.DoesNotContain("CC:", Run(Exe, Json(Meeting.Replace("carol@example.com", "")), "2"));
+        output = Run(Exe, Json(Meeting.Replace("carol@example.com", "")), "2");
+        Assert.Contains("Outlook: item of type 0 displayed\nTo: bob@example.com\nSubject: Plan\n", output);
+        Assert.DoesNotContain("CC:", output);
     }
 
     [Fact]
@@ -86,6 +88,8 @@ public class JobTests
         string output = Run(Exe, Path.Combine(Root, "missing.json"));
         Assert.Contains("parameter is nullptr", output);
         Assert.DoesNotContain("Outlook:", output);
-        Assert.DoesNotContain("Recipient:", Run(Exe, Json(Meeting.Replace("bob@example.com", ""))));
+        output = Run(Exe, Json(Meeting.Replace("bob@example.com", "")));
+        Assert.Contains("Outlook: item of type 1 displayed\nSubject: Plan\n", output);
+        Assert.DoesNotContain("Recipient:", output);
     }
 }
