@@ -86,8 +86,8 @@ public class Tools
         icsContent.AppendLine("PRODID:-//MyCompany//NONSGML My Product//EN");
         icsContent.AppendLine("BEGIN:VEVENT");
         icsContent.AppendLine("DTSTAMP:" + DateTime.UtcNow.ToString("yyyyMMddTHHmmssZ"));
-        icsContent.AppendLine("DTSTART:" + start.ToString("yyyyMMddTHHmmss+0800"));
-        icsContent.AppendLine("DTEND:" + end.ToString("yyyyMMddTHHmmss+0800"));
+        icsContent.AppendLine("DTSTART:" + start.ToUniversalTime().ToString("yyyyMMddTHHmmssZ"));
+        icsContent.AppendLine("DTEND:" + end.ToUniversalTime().ToString("yyyyMMddTHHmmssZ"));
         icsContent.AppendLine("SUMMARY:" + summary);
         icsContent.AppendLine("LOCATION:" + location);
         icsContent.AppendLine("DESCRIPTION:" + description.Replace("\n", "\\n"));
@@ -178,7 +178,7 @@ public class Tools
 
     private static DateTime GetDate(long l)
     {
-        return TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1)).AddSeconds(l);
+        return TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1).AddSeconds(l));
     }
 
     public static Parameter? Deserialize<Parameter>(string filePath)

@@ -15,12 +15,14 @@ public class JobTests
     static readonly string Flag1 = Path.Combine(Path.GetDirectoryName(Exe)!, "1.txt");
     const string Meeting = "{\"recipient\":\"bob@example.com\",\"cc\":\"carol@example.com\",\"subject\":\"Plan\",\"location\":\"Room 1\",\"body\":\"a\\nb\",\"startTime\":1796000000,\"endTime\":1796003600}";
 
-    static string Run(params string[] args)
+    static string Run(params string[] args) => RunIn("Asia/Shanghai", args);   // local time is UTC+8, so a UTC slip shows
+
+    static string RunIn(string zone, params string[] args)
     {
         var start = new ProcessStartInfo("mono") { RedirectStandardOutput = true };
         start.ArgumentList.Add(Path.Combine(Root, "stubs/WindowsHost/bin/Debug/net48/WindowsHost.exe"));
         foreach (var arg in args) start.ArgumentList.Add(arg);
-        start.Environment["TZ"] = "Asia/Shanghai";   // local time is UTC+8, so a UTC slip shows
+        start.Environment["TZ"] = zone;
         using var process = Process.Start(start)!;
         string output = process.StandardOutput.ReadToEnd();
         process.WaitForExit();
@@ -60,6 +62,8 @@ public class JobTests
         Assert.Contains("Outlook: item of type 1 displayed\nRecipient: bob@example.com\nSubject: Plan\nLocation: Room 1\nImportance: 2\n"
             + "Start: 2026-11-30 08:53\nEnd: 2026-11-30 09:53\nBody: a\nb\nMeetingStatus: 1\n", output);
         Assert.Equal("1", File.ReadAllText(Flag1));
+        output = RunIn("Europe/Berlin", Exe, Json(Meeting.Replace("1796", "1782")));   // 2026-06-21 00:00 UTC, in summer time
+        Assert.Contains("Start: 2026-06-21 02:00\nEnd: 2026-06-21 03:00\n", output);
     }
 
     [Fact]
@@ -68,7 +72,7 @@ public class JobTests
         SetFlags("", null);
         string output = Run(Exe, Json(Meeting), "1");
         Assert.Contains("Calendar: imported ", output);
-        Assert.Contains("DTSTART:20261130T085320+0800\nDTEND:20261130T095320+0800\nSUMMARY:Plan\nLOCATION:Room 1\nDESCRIPTION:a\\nb\n", output);
+        Assert.Contains("DTSTART:20261130T005320Z\nDTEND:20261130T015320Z\nSUMMARY:Plan\nLOCATION:Room 1\nDESCRIPTION:a\\nb\n", output);
         Assert.Equal("1", File.ReadAllText(Flag0));
     }
 
