@@ -20,7 +20,7 @@ namespace OutlookHelper
             {
                 if(arg.Length > 1 && arg[1] == "1")
                 {
-                    Tools.CreateNewMeetingdeFaultCalendar(arg[0]);
+                    Tools.CreateNewMeetingDefaultCalendar(arg[0]);
                 }
                 else if(arg.Length > 1 && arg[1] == "2")
                 {

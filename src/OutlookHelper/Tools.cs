@@ -56,7 +56,7 @@ public class Tools
     }
 
 
-    public static async Task<object> CreateNewMeetingdeFaultCalendar(string filePath)
+    public static async Task<object> CreateNewMeetingDefaultCalendar(string filePath)
     {
         Parameter parameter = Deserialize<Parameter>(filePath)!;
         if (parameter == null)
