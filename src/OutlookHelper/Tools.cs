@@ -181,7 +181,7 @@ public class Tools
         return TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1).AddSeconds(l));
     }
 
-    public static Parameter? Deserialize<Parameter>(string filePath)
+    public static T? Deserialize<T>(string filePath)
     {
         try
         {
@@ -201,12 +201,12 @@ public class Tools
                     }
                 };
                 Console.WriteLine(jsonString);
-                var obj = JsonConvert.DeserializeObject<Parameter>(jsonString,deserializeSettings);
+                var obj = JsonConvert.DeserializeObject<T>(jsonString,deserializeSettings);
                 string serialized = JsonConvert.SerializeObject(obj, Formatting.Indented);
 
                 // 在控制台输出序列化结果
                 Console.WriteLine(obj != null ? serialized : "Result is null");
-                return (Parameter?)JsonConvert.DeserializeObject<Parameter>(jsonString,deserializeSettings);
+                return JsonConvert.DeserializeObject<T>(jsonString,deserializeSettings);
             }
         }
         catch (Exception e)
