@@ -141,22 +141,22 @@ public class Tools
 
         
 
-        dynamic appointment = application.CreateItem(0);
+        dynamic mail = application.CreateItem(0);
 
         if (!string.IsNullOrWhiteSpace(parameter.recipient))
         {
-            appointment.To = parameter.recipient;
+            mail.To = parameter.recipient;
         }
         if (!string.IsNullOrWhiteSpace(parameter.cc))
         {
-            appointment.CC = parameter.cc;
+            mail.CC = parameter.cc;
         }
-        appointment.Subject = parameter.subject;
+        mail.Subject = parameter.subject;
         //olImportanceHigh 
-        appointment.Importance = 2;
-        appointment.Body = parameter.body;
+        mail.Importance = 2;
+        mail.Body = parameter.body;
         
-        appointment.Display(false);
+        mail.Display(false);
         return true;
     }
 
