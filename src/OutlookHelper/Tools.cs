@@ -176,9 +176,9 @@ public class Tools
         return newInstance;
     }
 
-    private static DateTime GetDate(long l)
+    private static DateTime GetDate(long unixSeconds)
     {
-        return TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1).AddSeconds(l));
+        return TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1).AddSeconds(unixSeconds));
     }
 
     public static T? Deserialize<T>(string filePath)
