@@ -48,18 +48,18 @@ namespace OutlookHelper
                 }
 
                 Type t = Type.GetTypeFromProgID("outlook.application");
-                string str = string.Empty;
+                string flagFile = string.Empty;
                 if (t == null)
                 {
-                    str = file1;
+                    flagFile = file1;
                 }
                 else
                 {
-                    str = file2;
+                    flagFile = file2;
                 }
                
 
-                using (FileStream fs = new FileStream(str, FileMode.Create, FileAccess.ReadWrite))
+                using (FileStream fs = new FileStream(flagFile, FileMode.Create, FileAccess.ReadWrite))
                 {
                     fs.Close();
                 }
